@@ -315,9 +315,8 @@ namespace PrintServer.MisaLor
                 System.Net.HttpWebRequest fsRequest = (HttpWebRequest)System.Net.WebRequest.Create(parametros.EnderecoAPI + metodo);
                 fsRequest.Method = "POST";
 
-                // The token is appended on every call. The query string is cleared after the call,
-                // but the param dictionary is not, so a repeated key makes the Add in
-                // AddParametros throw.
+                // The token is appended on every call. limpaParametros clears the query string and
+                // the param dictionary after the call, so the next call adds it again.
                 AddParametros("Token", Parametros.TokenAcessoPS);
 
                 Byte[] byteArray = Encoding.UTF8.GetBytes(postData);
@@ -392,6 +391,7 @@ namespace PrintServer.MisaLor
         public void limpaParametros()
         {
             outgoingQueryString.Clear();
+            param.Clear();
         }
 
         public String getResposta()
