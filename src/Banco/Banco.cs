@@ -135,7 +135,7 @@ namespace PrintServer.Banco
             // The catalog name comes from CodEmpresa, so each configured company reads its own
             // database. The connection is opened here and held for the object's lifetime, and
             // every query method shares it.
-            String strConn = "Data Source=sqlserver.example\\SQLSERVER;Initial Catalog=" + PrintServer.Suporte.Parametros.parametros.CodEmpresa + ";User ID=<DB_USER>;Password=<DB_PASSWORD>;MultipleActiveResultSets=True;MultipleActiveResultSets=True;";
+            String strConn = "Data Source=" + (String.IsNullOrEmpty(PrintServer.Suporte.Parametros.parametros.EnderecoBanco) ? "sqlserver.example\\SQLSERVER" : PrintServer.Suporte.Parametros.parametros.EnderecoBanco) + ";Initial Catalog=" + PrintServer.Suporte.Parametros.parametros.CodEmpresa + ";User ID=<DB_USER>;Password=<DB_PASSWORD>;MultipleActiveResultSets=True;MultipleActiveResultSets=True;";
             sqlConn = new SqlConnection(strConn);
             sqlConn.Open();
         }

@@ -11,6 +11,11 @@ namespace PrintServer.Suporte
         /// Catalog opened by Banco.SQLServer.
         /// </summary>
         public string CodEmpresa { get; set; }
+        /// <summary>
+        /// Data Source of the shop's SQL Server, such as "127.0.0.1,14330"; empty keeps the
+        /// server that Banco.SQLServer names.
+        /// </summary>
+        public string EnderecoBanco { get; set; }
         public bool TocarSom { get; set; }
         public bool NaoImprimir { get; set; }
         public bool ImpressaoESC { get; set; }
