@@ -76,9 +76,9 @@ namespace PrintServer.Tests
         /// <summary>
         /// Starts a stand-in of stubs/ and waits until it listens on the port.
         /// </summary>
-        public static Process IniciaStub(string script, int porta, string argumento)
+        public static Process IniciaStub(string script, int porta, string argumento = "")
         {
-            var processo = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Raiz, "stubs", script) + "\" " + porta + " \"" + argumento + "\"") { UseShellExecute = false });
+            var processo = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Raiz, "stubs", script) + "\" " + porta + " " + argumento) { UseShellExecute = false });
             Espera(() =>
             {
                 try { using (new TcpClient("127.0.0.1", porta)) return true; }
@@ -159,7 +159,7 @@ namespace PrintServer.Tests
                 Empresas = new[] { new { Nome, Token, IdEmpresa, xmlConfiguracao = "<Configuracao loja=\"" + IdEmpresa + "\"/>" } },
                 Impressoes = textos.Select((Texto, i) => new { IdImpressao = i + 1, Nome, IdPrintServer = 1, Texto, Impresso = false })
             }));
-            processo = Apoio.IniciaStub("api.py", porta, dados);
+            processo = Apoio.IniciaStub("api.py", porta, "\"" + dados + "\"");
         }
 
         public Params Parametros(Action<Params> ajuste = null)
