@@ -70,21 +70,10 @@ def ler_rpc(dados):
             valor = int.from_bytes(dados[p + 3:p + 3 + tamanho], "little", signed=True) if tamanho else None
             p += 3 + tamanho
         elif tipo == 0xE7:
-            maximo = struct.unpack_from("<H", dados, p + 1)[0]
             p += 8
-            if maximo == 0xFFFF:
-                total, bruto = struct.unpack_from("<Q", dados, p)[0], b""
-                p += 8
-                while total != 0xFFFFFFFFFFFFFFFF:
-                    tamanho = struct.unpack_from("<I", dados, p)[0]
-                    bruto, p = bruto + dados[p + 4:p + 4 + tamanho], p + 4 + tamanho
-                    if tamanho == 0:
-                        break
-                valor = None if total == 0xFFFFFFFFFFFFFFFF else bruto.decode("utf-16-le")
-            else:
-                tamanho = struct.unpack_from("<H", dados, p)[0]
-                valor = None if tamanho == 0xFFFF else dados[p + 2:p + 2 + tamanho].decode("utf-16-le")
-                p += 2 + (0 if tamanho == 0xFFFF else tamanho)
+            tamanho = struct.unpack_from("<H", dados, p)[0]
+            valor = None if tamanho == 0xFFFF else dados[p + 2:p + 2 + tamanho].decode("utf-16-le")
+            p += 2 + (0 if tamanho == 0xFFFF else tamanho)
         else:
             raise ValueError("Tipo de parametro 0x%02x nao suportado" % tipo)
         valores.append((nome, valor))
@@ -94,8 +83,6 @@ def ler_rpc(dados):
 def resultado(cursor):
     """COLMETADATA, ROWs and DONE: integers as INTN 8, other numbers as FLTN 8, the rest NVARCHAR."""
     linhas = cursor.fetchall()
-    if cursor.description is None:
-        return done(0x10, max(cursor.rowcount, 0))
     tipos = []
     for i in range(len(cursor.description)):
         valores = [linha[i] for linha in linhas if linha[i] is not None]

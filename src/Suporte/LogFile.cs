@@ -14,9 +14,7 @@ namespace PrintServer.Suporte
         public LogFile(string endereco)
         {
             string nome = endereco + DateTime.Now.ToString("yyyyMMdd") + ".log";
-            string pasta = Path.GetDirectoryName(nome);
-            if (pasta.Length > 0)
-                Directory.CreateDirectory(pasta);
+            Directory.CreateDirectory(Path.GetDirectoryName(nome));
             arquivo = new StreamWriter(new FileStream(nome, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
         }
 
@@ -27,13 +25,10 @@ namespace PrintServer.Suporte
 
         public void write(string mensagem, Exception ex)
         {
-            lock (arquivo)
-            {
-                // Another LogFile may have written since, so each line goes to the current end.
-                arquivo.BaseStream.Seek(0, SeekOrigin.End);
-                arquivo.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " " + mensagem + (ex == null ? "" : " " + ex));
-                arquivo.Flush();
-            }
+            // Another LogFile may have written since, so each line goes to the current end.
+            arquivo.BaseStream.Seek(0, SeekOrigin.End);
+            arquivo.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " " + mensagem + (ex == null ? "" : " " + ex));
+            arquivo.Flush();
         }
 
         public void fechar()
