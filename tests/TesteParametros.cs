@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using PrintServer.MisaLor;
 using PrintServer.Suporte;
 using System.IO;
 using Xunit;
@@ -27,6 +28,29 @@ namespace PrintServer.Tests
             Parametros.SalvarParametros();
             new Parametros();
             Assert.Equal("novo", Parametros.parametros.Token);
+        }
+
+        /// <summary>
+        /// An empty, malformed or address-less file leaves settings with an empty address, and a
+        /// print pass still runs on them.
+        /// </summary>
+        [Fact]
+        public void ArquivoVazioMalformadoOuSemEnderecoDeixaParametrosParaOPasse()
+        {
+            foreach (string conteudo in new[] { "", "{\"EnderecoAPI\":", "{\"Token\":\"x\"}" })
+            {
+                string pasta = Apoio.Prepara(null);
+                File.WriteAllText(Path.Combine(pasta, "parametrosIFPrintServer.conf"), conteudo);
+                Parametros.parametros = null;
+                new Parametros();
+                Assert.Equal("", Parametros.parametros.EnderecoAPI);
+
+                ObGestor gestor = new ObGestor();
+                gestor.inicializar();
+                new GerenteImpressao(gestor).iniciar();
+                gestor.finalizar();
+                Assert.Contains("FALHA getConfiguracao", Apoio.Log(pasta));
+            }
         }
 
         [Fact]

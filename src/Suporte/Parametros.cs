@@ -77,11 +77,13 @@ namespace PrintServer.Suporte
             }
             catch (Exception ex)
             {
-                // Errors are logged and not rethrown, so parametros may be null or only partly
-                // adjusted afterwards.
+                // Errors are logged and not rethrown, so parametros may be only partly adjusted
+                // afterwards. A file that can't be read leaves empty settings, with no API address.
                 LogFile log = new LogFile(EnderecoLog);
                 log.write("FALHOU PARAMETROS", ex);
                 log.fechar();
+                if (parametros == null)
+                    parametros = new Params();
             }
         }
 

@@ -5,7 +5,10 @@ namespace PrintServer.Suporte
     /// </summary>
     public class Params
     {
-        public string EnderecoAPI { get; set; }
+        /// <summary>
+        /// Empty when the file leaves it out, which asks for it at the start.
+        /// </summary>
+        public string EnderecoAPI { get; set; } = "";
         public string Token { get; set; }
         /// <summary>
         /// Catalog opened by Banco.SQLServer.
