@@ -14,7 +14,7 @@ CREATE TABLE pdPedido (IdPedido INTEGER PRIMARY KEY, ValorEntrega REAL, ValorPro
     FlagRetiradaBalcao INTEGER, IdFormaPagamento INTEGER, IdCartao INTEGER, TrocoPara REAL);
 INSERT INTO pdPedido VALUES
     (10, 5.00, 32.50, 37.50, 'Maria Souza', 'Rua das Flores', 'Centro', '120', '(11) 5555-0101', 0, 2, 2, 50.00),
-    (11, 0, 12.00, 12.00, 'João Lima', NULL, NULL, NULL, '(11) 5555-0202', 1, NULL, NULL, NULL);
+    (11, NULL, 12.00, 12.00, 'João Lima', NULL, NULL, NULL, '(11) 5555-0202', 1, NULL, NULL, NULL);
 
 CREATE TABLE pdPedidoItem (IdPedidoItem INTEGER PRIMARY KEY, IdPedido INTEGER, Descricao TEXT,
     ValorUnitario REAL, Quantidade INTEGER, ValorTotal REAL);

@@ -31,7 +31,8 @@ namespace PrintServer.Tests
                 Assert.False(pedido.FlagRetiradaBalcao);
                 pdPedidoOld semCartao = banco.ConsultaPedido(11);
                 Assert.Equal(new int?[] { 0, 0 }, new[] { semCartao.IdFormaPagamento, semCartao.IdCartao });
-                Assert.Equal(0m, semCartao.TrocoPara);
+                // A pickup order with no delivery value.
+                Assert.Equal(new decimal?[] { 0m, 0m }, new[] { semCartao.ValorEntrega, semCartao.TrocoPara });
                 Assert.True(semCartao.FlagRetiradaBalcao);
 
                 var itens = banco.ConsultaPedidoItem(10);

@@ -171,9 +171,10 @@ namespace PrintServer.Banco
             pdPedidoOld pedido = new pdPedidoOld();
             while (reader.Read())
             {
-                // These columns have no DBNull check, so a NULL value makes Convert throw
-                // InvalidCastException. Only the three columns below are read with a default.
-                pedido.ValorEntrega = Convert.ToDecimal(reader["ValorEntrega"]);
+                // A NULL delivery value, as a pickup order may hold, becomes 0. The other value
+                // columns have no DBNull check, so a NULL there makes Convert throw
+                // InvalidCastException.
+                pedido.ValorEntrega = Convert.ToDecimal(reader["ValorEntrega"] == DBNull.Value ? 0 : reader["ValorEntrega"]);
                 pedido.ValorProdutos = Convert.ToDecimal(reader["ValorProdutos"]);
                 pedido.ValorTotal = Convert.ToDecimal(reader["ValorTotal"]);
                 pedido.NomeContato = Convert.ToString(reader["NomeContato"]);
