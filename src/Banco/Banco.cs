@@ -154,6 +154,7 @@ namespace PrintServer.Banco
                 empresa.IdEmpresa = Convert.ToInt32(reader["IdEmpresa"]);
                 empresa.Nome = Convert.ToString(reader["Nome"]);
             }
+            reader.Close();
 
             return empresa;
         }
@@ -192,6 +193,7 @@ namespace PrintServer.Banco
                 // means no change was requested.
                 pedido.TrocoPara = Convert.ToDecimal(reader["TrocoPara"] == DBNull.Value ? 0 : reader["TrocoPara"]);
             }
+            reader.Close();
             return pedido;
         }
 
@@ -219,6 +221,7 @@ namespace PrintServer.Banco
 
                 pedidos.Add(pedido);
             }
+            reader.Close();
             return pedidos;
         }
 
@@ -231,11 +234,10 @@ namespace PrintServer.Banco
         {
             SqlCommand command = new SqlCommand("SELECT * FROM pdFormaPagamento WHERE IdFormaPagamento=@IdFormaPagamento", sqlConn);
             command.Parameters.AddWithValue("@IdFormaPagamento", idFormaPagamento);
-            SqlDataReader reader = command.ExecuteReader();
-
+            using (SqlDataReader reader = command.ExecuteReader())
             while (reader.Read())
             {
-                // Returning from inside the loop leaves the reader open.
+                // Returning from inside the loop still closes the reader.
                 return Convert.ToString(reader["Descricao"]);
 
             }
@@ -257,8 +259,7 @@ namespace PrintServer.Banco
 
             SqlCommand command = new SqlCommand("SELECT * FROM pdCartao WHERE idCartao=@IdCartao", sqlConn);
             command.Parameters.AddWithValue("@IdCartao", idCartao);
-            SqlDataReader reader = command.ExecuteReader();
-
+            using (SqlDataReader reader = command.ExecuteReader())
             while (reader.Read())
             {
                 return Convert.ToString(reader["Bandeira"]);
@@ -282,6 +283,7 @@ namespace PrintServer.Banco
                 empresa.IdEmpresa = Convert.ToInt32(reader["IdEmpresa"]);
                 empresa.Nome = Convert.ToString(reader["Nome"]);
             }
+            reader.Close();
 
             return empresa;
         }
