@@ -348,13 +348,14 @@ namespace PrintServer.MisaLor
                         }
                         catch (System.Exception)
                         {
-                            n = 0;
+                            throw;
                         }
                         if (n <= 0)
                             break;
                         count += n;
                         mem.Write(buffer, 0, n);
                     }
+                    Response.Close();
 
                     // GetBuffer can be longer than count, so the decoded string may end with zero
                     // bytes.
