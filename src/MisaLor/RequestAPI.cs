@@ -339,17 +339,9 @@ namespace PrintServer.MisaLor
                     int count = 0;
                     while (size > 0)
                     {
-                        int n = 0;
-                        try
-                        {
-                            // The read always targets buffer offset 0, because buflen stays 0.
-                            // Each chunk is copied out to mem before the next read overwrites it.
-                            n = stream.Read(buffer, buflen, size);
-                        }
-                        catch (System.Exception)
-                        {
-                            throw;
-                        }
+                        // The read always targets buffer offset 0, because buflen stays 0.
+                        // Each chunk is copied out to mem before the next read overwrites it.
+                        int n = stream.Read(buffer, buflen, size);
                         if (n <= 0)
                             break;
                         count += n;
