@@ -349,8 +349,7 @@ namespace PrintServer.MisaLor
                     }
                     Response.Close();
 
-                    // GetBuffer can be longer than count, so the decoded string may end with zero
-                    // bytes.
+                    // ms is created with a capacity of count, so GetBuffer holds just the bytes read.
                     MemoryStream ms = new MemoryStream(count);
                     ms.Write(mem.GetBuffer(), 0, count);
                     byte[] bytes = ms.GetBuffer();
